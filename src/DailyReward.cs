@@ -147,13 +147,12 @@ public class DailyReward : MonoBehaviour
     {
         while (true)
         {
-            // Once the countdown reaches zero this loop ends and is not started again during this
-            // run.
-            if (Game_Data.data.timeToDailyReward <= 0) yield break;
-            
             // A realtime wait, so the countdown ignores Time.timeScale.
             yield return new WaitForSecondsRealtime(1f);
             Game_Data.data.timeToDailyReward--;
+
+            // Reaching zero while playing opens the window, which restarts the countdown.
+            if (Game_Data.data.timeToDailyReward == 0) yield return OpenRewardWindow();
         }
     }
 }

@@ -318,7 +318,7 @@ public class GameManager : MonoBehaviour
     /// Refreshes the stats text and recomputes the rank from XP; start true means the call is a
     /// load, not a gain, so no promotion is raised.
     /// </summary>
-    public void LoadProfileInfo(bool start)
+    public void LoadProfileInfo(bool start = false)
     {
         //profile info
         menu.profileInfo.text = string.Format("{0} WEAPONS\nCOST: {1:C2}\nOPENED: {2} CASES\nMONEY: {3:C2}", Game_Data.data.weapons.Count, costOfWeapons(Game_Data.GetListOfWeapons().ToArray()), Game_Data.data.openedCases, Game_Data.data.money);
@@ -804,6 +804,16 @@ public class Cases
     [Header("Sprite of the case in menu")]
     public Sprite sprite;
     public CaseWeapons[] weapons;
+}
+
+/// <summary>
+/// The five rarity buckets in getColor's order; Immortal names the top one, which a contract can't
+/// raise.
+/// </summary>
+public enum WeaponRarity
+{
+    Blue, Purple, Pink, Red, Yellow,
+    Immortal = Yellow
 }
 
 [System.Serializable]

@@ -16,6 +16,16 @@ public class JackpotPlayers
     public List<WPreview> weapons = new List<WPreview>();
 }
 
+/// <summary>
+/// One bet's inclusive range of roulette tokens.
+/// </summary>
+public class JackpotTokens
+{
+    public string playerName;
+    public int startToken;
+    public int endToken;
+}
+
 public class JackpotManager : MonoBehaviour
 {
     public GameObject window;
@@ -208,10 +218,6 @@ public class JackpotManager : MonoBehaviour
 
     public void SelectWeaponForJackpot(WPreview weapon)
     {
-        // Toggles the highlight before the cap check, so an item refused at the limit still shows
-        // as selected.
-        weapon.selectedForJackpot.SetActive(!currentPlayerBet.Contains(weapon));
-
         if (currentPlayerBet.Contains(weapon)) currentPlayerBet.Remove(weapon);
         else
         {
@@ -223,6 +229,10 @@ public class JackpotManager : MonoBehaviour
             
             currentPlayerBet.Add(weapon);
         }
+
+        // The highlight follows the selection after the cap check, so a refused item stays
+        // unmarked.
+        weapon.selectedForJackpot.SetActive(currentPlayerBet.Contains(weapon));
 
         placeBttn.interactable = currentPlayerBet.Count > 0;
         weaponsCount.text = $"SELECTED {currentPlayerBet.Count} WEAPONS WORTH {gm.costOfWeapons(null, currentPlayerBet.ToArray()):C2}";
