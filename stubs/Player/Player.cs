@@ -64,7 +64,8 @@ public static class Player
         return output;
     }
 
-    static GameObject Find(string path)
+    /// <summary>The object at a path of names or child indexes from a root of the scene.</summary>
+    public static GameObject Find(string path)
     {
         var children = Engine.Roots().Select(o => o.transform).ToList();
         Transform found = null;

@@ -381,8 +381,8 @@ public static class Scenes
             Btn(controls, "Bet" + colours[i], "BET " + colours[i].ToUpper(), roulette, "PlaceBetBttn", i);
             roulette.betCountTexts[i] = Label(controls, colours[i] + "Stake", "0");
         }
-        foreach (var (name, code) in new[] { ("Plus10", 10), ("Plus100", 100), ("Double", 1), ("Half", 2), ("Max", 3) })
-            Btn(controls, name, name.ToUpper(), roulette, "BetCalcBttn", code);
+        foreach (var (name, label, code) in new[] { ("Plus10", "+10", 10), ("Plus100", "+100", 100), ("Double", "X2", 1), ("Half", "1/2", 2), ("Max", "MAX", 3) })
+            Btn(controls, name, label, roulette, "BetCalcBttn", code);
         roulette.spinBttn = Btn(controls, "Spin", "SPIN", roulette, "StartSpin");
         roulette.spinBttn.interactable = false;
         Btn(controls, "Deposit", "DEPOSIT", roulette, "OpenDepositWindow");
