@@ -209,7 +209,7 @@ namespace UnityEngine
         internal AnimationClip playing;
         float t;
 
-        public bool isPlaying => playing != null;
+        public bool isPlaying => playing != null && gameObject.activeInHierarchy;
 
         public bool Play() => Play(clip?.name);
 

@@ -37,8 +37,15 @@ namespace UnityEngine
 
         static void Call(MonoBehaviour b, string name, params object[] args)
         {
-            var m = FindMethod(b.GetType(), name, args.Select(a => a.GetType()).ToArray());
-            if (m == null) return;
+            var m = FindMethod(b.GetType(), name, args.Length == 0 ? Type.EmptyTypes : Array.ConvertAll(args, a => a.GetType()));
+            if (m != null) Invoke(b, m, args);
+        }
+
+        static IEnumerable<T> All<T>() where T : Component =>
+            objects.ToList().SelectMany(o => o.components.OfType<T>().ToList());
+
+        static void Invoke(MonoBehaviour b, MethodInfo m, object[] args = null)
+        {
             try
             {
                 var result = m.Invoke(b, args);
@@ -49,9 +56,6 @@ namespace UnityEngine
                 LogException(e);
             }
         }
-
-        static IEnumerable<T> All<T>() where T : Component =>
-            objects.ToList().SelectMany(o => o.components.OfType<T>().ToList());
 
         /// <summary>Awake for every component below go that is active and not yet awake.</summary>
         internal static void AwakeTree(GameObject go)
@@ -90,19 +94,43 @@ namespace UnityEngine
             o.transform.SetParent(null, false);
         }
 
+        static readonly Dictionary<Type, (MethodInfo update, MethodInfo late)> hooks = new Dictionary<Type, (MethodInfo, MethodInfo)>();
+
+        static (MethodInfo update, MethodInfo late) Hooks(Type t)
+        {
+            if (!hooks.TryGetValue(t, out var h))
+                hooks[t] = h = (FindMethod(t, "Update", Type.EmptyTypes), FindMethod(t, "LateUpdate", Type.EmptyTypes));
+            return h;
+        }
+
+        static bool Running(MonoBehaviour b) => b.Alive && b.enabled && b.gameObject.activeInHierarchy;
+
         /// <summary>One frame: starts, updates, coroutines, animations, late updates, layout, destructions, scene load.</summary>
         public static void Frame()
         {
-            var all = objects.SelectMany(o => o.components).ToList();
-            IEnumerable<MonoBehaviour> running() =>
-                all.OfType<MonoBehaviour>().Where(b => b.Alive && b.enabled && b.gameObject.activeInHierarchy);
-            foreach (var b in running().ToList())
-                if (!b.started && b.awoken)
+            var running = new List<MonoBehaviour>();
+            var animated = new List<IAnimated>();
+            var grids = new List<UI.GridLayoutGroup>();
+            void Walk(GameObject o)
+            {
+                if (!o.active) return;
+                foreach (var c in o.components)
+                {
+                    if (c is MonoBehaviour b && b.enabled) running.Add(b);
+                    if (c is IAnimated a) animated.Add(a);
+                    if (c is UI.GridLayoutGroup g && g.enabled) grids.Add(g);
+                }
+                foreach (var child in o.transform.children) Walk(child.gameObject);
+            }
+            foreach (var root in Roots().ToList()) Walk(root);
+            foreach (var b in running)
+                if (!b.started && b.awoken && Running(b))
                 {
                     b.started = true;
                     Call(b, "Start");
                 }
-            foreach (var b in running().Where(b => b.started).ToList()) Call(b, "Update");
+            foreach (var b in running)
+                if (b.started && Hooks(b.GetType()).update is MethodInfo update && Running(b)) Invoke(b, update);
             foreach (var c in coroutines.ToList())
             {
                 if (c.done) continue;
@@ -110,9 +138,11 @@ namespace UnityEngine
                 else if (c.Ready()) c.Step();
             }
             coroutines.RemoveAll(c => c.done);
-            foreach (var a in all.OfType<IAnimated>()) a.Advance(Time.deltaTime);
-            foreach (var b in running().Where(b => b.started).ToList()) Call(b, "LateUpdate");
-            foreach (var g in all.OfType<UI.GridLayoutGroup>().Where(g => g.enabled && g.gameObject.activeInHierarchy)) g.Layout();
+            foreach (var a in animated) a.Advance(Time.deltaTime);
+            foreach (var b in running)
+                if (b.started && Hooks(b.GetType()).late is MethodInfo late && Running(b)) Invoke(b, late);
+            foreach (var g in grids)
+                if (g.enabled && g.gameObject.activeInHierarchy) g.Layout();
             foreach (var o in toDestroy.ToList())
             {
                 if (o is GameObject go) Kill(go);
