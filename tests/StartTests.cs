@@ -7,9 +7,15 @@ public class StartTests : GameTest
     [Fact]
     public void SplashFadesThenOpensConsentOnFirstLaunchAndMainOnceGiven()
     {
-        Run("wait 1.5");
+        float Alpha() => Player.Find("SplashFade/Splash").GetComponent<UnityEngine.UI.Image>().canvasRenderer.GetAlpha();
+        Run("wait 0.5");
+        Assert.InRange(Alpha(), 0.1f, 0.9f);
+        Run("wait 1");
         Assert.Contains("Splash <Splash>", Show(""));
-        Run("wait 4.6");
+        Assert.Equal(1f, Alpha());
+        Run("wait 3");
+        Assert.InRange(Alpha(), 0.1f, 0.9f);
+        Run("wait 1.6");
         Assert.Contains("Question", Show("GDPR"));
 
         Run("tap GDPR/Question/Yes", "quit");
