@@ -25,8 +25,9 @@ public abstract class GameTest : IDisposable
     /// <summary>Starts the game again on the same data folder, as a new launch does.</summary>
     protected void Restart(int seed)
     {
-        Game_Data.data = new Static_Data();
+        // The Player sets the data folder first: Game_Data reads its save path on first use.
         Player.Start(DataDir, seed);
+        Game_Data.data = new Static_Data();
     }
 
     public void Dispose() => Console.SetOut(oldOut);
