@@ -70,6 +70,8 @@ public class Marketplace : MonoBehaviour
                     previews[i].buyBttn.image.color =
                         Game_Data.gm.getColor(info.rarity);
                 }
+                // A reopened marketplace shows the prices of the wallet still in use.
+                costUpdate();
             });
 
         });

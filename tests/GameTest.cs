@@ -9,8 +9,8 @@ using UnityEngine;
 /// </summary>
 public abstract class GameTest : IDisposable
 {
-    // Game_Data reads its save path once, so every test shares this one folder.
-    protected static readonly string DataDir = Path.Combine(Path.GetTempPath(), "case-simulator-tests");
+    // Game_Data reads its save path once, so every test of this run shares this one folder.
+    protected static readonly string DataDir = Path.Combine(Path.GetTempPath(), "case-simulator-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
     protected static string SavePath => Path.Combine(DataDir, "Data.dat");
     protected readonly StringWriter Stdout = new StringWriter();
     readonly TextWriter oldOut = Console.Out;
@@ -25,12 +25,22 @@ public abstract class GameTest : IDisposable
     /// <summary>Starts the game again on the same data folder, as a new launch does.</summary>
     protected void Restart(int seed)
     {
-        // The Player sets the data folder first: Game_Data reads its save path on first use.
         Player.Start(DataDir, seed);
         Game_Data.data = new Static_Data();
     }
 
-    public void Dispose() => Console.SetOut(oldOut);
+    public void Dispose()
+    {
+        Console.SetOut(oldOut);
+        Directory.Delete(DataDir, true);
+    }
+
+    /// <summary>
+    /// Sets the data folder as the test assembly loads: Game_Data reads its save path once, and Mono
+    /// runs its static initializers as soon as a method that touches Game_Data is compiled.
+    /// </summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void SetDataFolder() => Application.persistentDataPath = DataDir;
 
     /// <summary>Runs the commands and returns all they printed.</summary>
     protected string Run(params string[] commands) => string.Join("\n", commands.Select(Player.Run));
@@ -54,4 +64,10 @@ public abstract class GameTest : IDisposable
     }
 
     protected static int Weapons => Game_Data.data.weapons.Count;
+}
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    sealed class ModuleInitializerAttribute : Attribute { }
 }

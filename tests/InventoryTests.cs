@@ -117,7 +117,7 @@ public class InventoryTests : PlayTest
         Assert.All(listed, m => Assert.True(m.weaponCost.gameObject.activeSelf && !m.weaponCoinCost.gameObject.activeSelf));
     }
 
-    [Fact(Skip = "gap: a reopened marketplace shows money prices while it still buys with coins (Marketplace.OpenMarketplace)")]
+    [Fact]
     public void ReopenedMarketShowsThePricesOfTheWalletInUse()
     {
         ToMenu();

@@ -9,14 +9,6 @@ using UnityEngine.UI;
 /// <summary>Helpers shared by the menu, case, inventory, save and ads tests.</summary>
 public abstract class PlayTest : GameTest
 {
-    /// <summary>
-    /// Sets the data folder as the test assembly loads. Game_Data reads its save path once, and Mono
-    /// runs its static initializers as soon as a method that touches Game_Data is compiled, so
-    /// GameTest.Restart otherwise leaves the game saving to "/Data.dat".
-    /// </summary>
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void SetDataFolder() => Application.persistentDataPath = DataDir;
-
     protected static GameManager Gm => Game_Data.gm;
 
     protected static CaseWeapons WeaponAt(int index)
@@ -62,10 +54,4 @@ public abstract class PlayTest : GameTest
         Restart(seed);
         Run("wait 6.5");
     }
-}
-
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
-    sealed class ModuleInitializerAttribute : Attribute { }
 }

@@ -79,6 +79,27 @@ namespace UnityEngine
             try { sceneBuilder(name); }
             finally { building = false; }
             foreach (var o in objects.Where(o => o.transform.parent == null).ToList()) AwakeTree(o);
+            // What Awake destroyed goes before any Start, and the scene starts before any input.
+            DestroyPending();
+            foreach (var b in objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList()) StartIfDue(b);
+        }
+
+        static void StartIfDue(MonoBehaviour b)
+        {
+            if (b.started || !b.awoken || !Running(b)) return;
+            b.started = true;
+            Call(b, "Start");
+        }
+
+        static void DestroyPending()
+        {
+            foreach (var o in toDestroy.ToList())
+            {
+                if (o is GameObject go) Kill(go);
+                else if (o is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); }
+                else o.destroyed = true;
+            }
+            toDestroy.Clear();
         }
 
         internal static void RequestScene(string name) => pendingScene = name;
@@ -123,12 +144,7 @@ namespace UnityEngine
                 foreach (var child in o.transform.children) Walk(child.gameObject);
             }
             foreach (var root in Roots().ToList()) Walk(root);
-            foreach (var b in running)
-                if (!b.started && b.awoken && Running(b))
-                {
-                    b.started = true;
-                    Call(b, "Start");
-                }
+            foreach (var b in running) StartIfDue(b);
             foreach (var b in running)
                 if (b.started && Hooks(b.GetType()).update is MethodInfo update && Running(b)) Invoke(b, update);
             foreach (var c in coroutines.ToList())
@@ -143,13 +159,7 @@ namespace UnityEngine
                 if (b.started && Hooks(b.GetType()).late is MethodInfo late && Running(b)) Invoke(b, late);
             foreach (var g in grids)
                 if (g.enabled && g.gameObject.activeInHierarchy) g.Layout();
-            foreach (var o in toDestroy.ToList())
-            {
-                if (o is GameObject go) Kill(go);
-                else if (o is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); }
-                else o.destroyed = true;
-            }
-            toDestroy.Clear();
+            DestroyPending();
             frameCount++;
             if (pendingScene != null)
             {
