@@ -430,11 +430,12 @@ public static class Scenes
         Btn(cf.invWindow, "Back", "BACK", cf, "CloseInventory");
         cf.invWeaponPrefab = WeaponPrefab(prefabs, "CoinFlipPreview", "selectWeaponToCoinflip");
         cf.window = Obj("CoinFlipWindow", canvas, false);
-        var flipAnim = cf.window.AddComponent<Animation>();
-        for (int i = 1; i <= 3; i++) flipAnim.clips.Add(Clip("coinFlip" + i, 3f));
         cf.timeText = Label(cf.window, "Time");
         cf.timeCircleImg = Img(cf.window, "TimeCircle");
         cf.coinFlipObj = Obj("Coin", cf.window);
+        var flipAnim = cf.window.AddComponent<Animation>();
+        for (int i = 1; i <= 3; i++) flipAnim.clips.Add(Clip("coinFlip" + i, 3f));
+        flipAnim.clips.ForEach(c => c.shows.Add(cf.coinFlipObj));
         cf.coinsImgs = new[] { Img(cf.coinFlipObj, "Face0"), Img(cf.coinFlipObj, "Face1") };
         cf.sides = new CoinFlipManager.CFSide[2];
         for (int i = 0; i < 2; i++)

@@ -194,11 +194,12 @@ namespace UnityEngine
         public string functionName;
     }
 
-    /// <summary>A blank but timed clip: its length and its events.</summary>
+    /// <summary>A blank but timed clip: its length, its events and the objects it turns on.</summary>
     public class AnimationClip : Object
     {
         public float length;
         public List<AnimationEvent> events = new List<AnimationEvent>();
+        public List<GameObject> shows = new List<GameObject>();
     }
 
     /// <summary>Plays one clip at a time; an event calls its method on the components of this object.</summary>
@@ -219,6 +220,7 @@ namespace UnityEngine
             if (c == null || !gameObject.activeInHierarchy) return false;
             playing = c;
             t = 0;
+            c.shows.ForEach(o => o.SetActive(true));
             return true;
         }
 
