@@ -38,6 +38,7 @@ public class DailyReward : MonoBehaviour
         {
             //Открыть окно
             StartCoroutine(OpenRewardWindow());
+            StartCoroutine(Time());
             return;
         }
         else

@@ -756,6 +756,7 @@ public class GameManager : MonoBehaviour
     public void GDPR()
     {
         PlayerPrefs.SetInt("GDPRConsent", 0);
+        Game_Data.Save();
         SceneManager.LoadScene("_1_ GDPR");
     }
 

@@ -57,8 +57,9 @@ public class Game_Data
             saveData = JsonUtility.FromJson<Data>(loadedFile);
 
             // Entries are stored as "3x12" for case 3, weapon 12. data.weapons[i] looks up key i,
-            // which matches the entry just added only when loading starts from an empty inventory,
+            // which matches the entry just added because loading starts from an empty inventory,
             // where AddWeapon hands out keys 0, 1, 2 and so on.
+            RemoveAllWeapons();
             for (var i = 0; i < saveData.weapons.Length; i++)
             {
                 var caseWeaponIDs = saveData.weapons[i].Split('x');

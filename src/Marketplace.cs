@@ -85,7 +85,7 @@ public class Marketplace : MonoBehaviour
     public void Buy(Weapon_CaseInfo weapon)
     {
         var wCaseInfo = Game_Data.gm.cases[weapon.caseID].weapons[weapon.weaponID];
-        var cost = moneyBuy ? wCaseInfo.cost : wCaseInfo.cost * 100;
+        var cost = moneyBuy ? wCaseInfo.cost : System.Math.Round(wCaseInfo.cost * 100);
         // Money is rounded to cents so a balance like 4.999 matches a 5.00 price.
         var balance = moneyBuy ? System.Math.Round(Game_Data.data.money, 2) : Game_Data.data.coins;
         

@@ -434,6 +434,7 @@ public class MinesManager : MonoBehaviour
 		{
 			gm.OpenAlertWindow("INCORRECT BET", "Minimum bet: " + minBet + " coins.\nYour bet: " + result + " coins.", false);
 			betInput.text = minBet.ToString();
+			betAmount = minBet;
 		}
 		else
 		{

@@ -125,4 +125,18 @@ public class InventoryTests : PlayTest
             $"tap {Market}Back", "tap " + Inv + "Market", "wait 1");
         Assert.Equal("BUY ITEM: 3", TextOf(Market + "Content/0/CoinCost"));
     }
+
+    [Fact]
+    public void CoinPricesTakeExactlyTheCoinsShown()
+    {
+        ToMenu();
+        Run("quit");
+        Relaunch(save => save.coins = 875);
+        Run("tap Canvas/Menu/Buttons/Inventory", "tap " + Inv + "Market", "wait 1", $"tap {Market}PayCoins");
+        Assert.Equal("BUY ITEM: 820", TextOf(Market + "Content/22/CoinCost"));
+        Assert.Equal("BUY ITEM: 55", TextOf(Market + "Content/7/CoinCost"));
+        Run($"tap {Market}Content/22/Buy", $"tap {Market}Content/7/Buy");
+        Assert.Equal("0", TextOf(Market + "Coins"));
+        Assert.Equal(3, Weapons);
+    }
 }

@@ -56,4 +56,21 @@ public class MenuTests : PlayTest
         Assert.Matches(@"^open URL: \S+\.\S+\s*$", urls[1]);
         Assert.NotEqual(urls[0], urls[1]);
     }
+
+    [Fact]
+    public void ConsentAgainKeepsTheRunningGame()
+    {
+        ToMenu();
+        Run("tap Canvas/Menu/Buttons/Cases", "tap Canvas/Menu/CasesPanel/Content/0");
+        Spin();
+        Run("tap Canvas/DropWindow/Get", "pause", "resume");
+        Spin();
+        Run("tap Canvas/DropWindow/Get", "tap Canvas/CaseWindow/Back", "tap Canvas/Menu/CasesPanel/Back");
+        var info = TextOf("Canvas/Menu/Profile/Info");
+        Assert.StartsWith(@"3 WEAPONS\nCOST:", info);
+
+        Run("tap Canvas/Menu/Buttons/Consent", "tap GDPR/Question/Yes", "wait 0.5");
+        Assert.Equal(info, TextOf("Canvas/Menu/Profile/Info"));
+        Assert.Equal("20XP/30XP", TextOf("Canvas/Menu/Rank/XP"));
+    }
 }

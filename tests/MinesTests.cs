@@ -83,4 +83,16 @@ public class MinesTests : GamesTest
         Assert.Equal(24, Count(Window + "/Area", "Bomb"));
         Assert.Equal("PLAY", TextOf(Window + "/Play/Label"));
     }
+
+    [Fact]
+    public void ABetUnderTheMinimumStakesTheMinimum()
+    {
+        LaunchWithDryad(1);
+        OpenGame("Mines");
+        Deposit(Window + "/Deposit", 0);
+        Run($"type {Window}/Bet 300", $"type {Window}/Bet 50");
+        Assert.Equal("MINIMUM BET: 100 COINS.\\nYOUR BET: 50 COINS.", Alert());
+        Run($"tap {Window}/Play");
+        Assert.Equal("BALANCE: 57900", TextOf(Window + "/Balance"));
+    }
 }

@@ -102,4 +102,27 @@ public class SaveTests : PlayTest
         string Kept(Data d) { d.lastSession = null; d.timeToDailyReward = 0; return JsonUtility.ToJson(d); }
         Assert.Equal(Kept(first), Kept(ReadSave()));
     }
+
+    [Fact]
+    public void RewardBoxShowsOpenOnceReadyThenOnlyTake()
+    {
+        Run("wait 7", "tap GDPR/Question/Yes", "wait 1", "type Canvas/ProfileWindow/Nickname Alice",
+            "tap Canvas/ProfileWindow/Accept", "wait 1.6");
+        Assert.StartsWith("refused", Run($"tap {Reward}/Take"));
+        Run($"tap {Reward}/Open", "wait 1.1");
+        var name = TextOf(Reward + "/Name");
+        Assert.StartsWith("refused", Run($"tap {Reward}/Open"));
+        Assert.Equal(name, TextOf(Reward + "/Name"));
+        Run($"tap {Reward}/Take");
+        Assert.Equal(name, WeaponAt(0).name.ToUpper());
+        Assert.Equal(1, Weapons);
+    }
+
+    [Fact]
+    public void FirstRunCountsDownToTheNextReward()
+    {
+        ToMenu();
+        Run("wait 10", "quit");
+        Assert.InRange(ReadSave().timeToDailyReward, 86380, 86395);
+    }
 }

@@ -416,12 +416,12 @@ public static class Scenes
         cfb.sideImg = Img(cf.listPrefab, "Side");
         cfb.infoText = Label(cf.listPrefab, "Info");
         Btn(cf.listPrefab, "Join", "JOIN", cfb, "Join");
-        cf.sideSprites = new[] { new Sprite("CT"), new Sprite("T") };
+        cf.sideSprites = new[] { new Sprite("HEADS"), new Sprite("TAILS") };
         cf.invWindow = Obj("CoinFlipInventory", canvas, false);
         cf.invNamePanText = Label(cf.invWindow, "Title");
         cf.selectedSide = Img(cf.invWindow, "SelectedSide");
         cf.unselectedSide = Img(cf.invWindow, "OtherSide");
-        cf.invSideBttns = new[] { Btn(cf.invWindow, "Side0", "CT", cf, "SelectSide", 0), Btn(cf.invWindow, "Side1", "T", cf, "SelectSide", 1) };
+        cf.invSideBttns = new[] { Btn(cf.invWindow, "Side0", "HEADS", cf, "SelectSide", 0), Btn(cf.invWindow, "Side1", "TAILS", cf, "SelectSide", 1) };
         cf.invStatusText = Label(cf.invWindow, "Selected");
         cf.invInfoText = Label(cf.invWindow, "Info");
         cf.invContent = Obj("Content", cf.invWindow);
@@ -465,8 +465,15 @@ public static class Scenes
         reward.mainAnim.clips.Add(Clip("dailyRewardAnim2", 1f, "DailyRewardReady"));
         reward.weaponImg = Img(reward.window, "Image");
         reward.weaponNameText = Label(reward.window, "Name");
-        Btn(reward.window, "Open", "OPEN", reward, "OpenRewardBox");
-        Btn(reward.window, "Take", "TAKE", reward, "GetRewardedWeapon");
+        // The first clip ends on Open; the second hides it and ends on Take.
+        var open = Btn(reward.window, "Open", "OPEN", reward, "OpenRewardBox").gameObject;
+        var take = Btn(reward.window, "Take", "TAKE", reward, "GetRewardedWeapon").gameObject;
+        open.SetActive(false);
+        take.SetActive(false);
+        reward.mainAnim.clips[0].hides.AddRange(new[] { open, take });
+        reward.mainAnim.clips[0].showsAtEnd.Add(open);
+        reward.mainAnim.clips[1].hides.Add(open);
+        reward.mainAnim.clips[1].showsAtEnd.Add(take);
 
         // Mines.
         mines.window = Obj("MinesWindow", canvas, false);

@@ -199,7 +199,8 @@ namespace UnityEngine
     {
         public float length;
         public List<AnimationEvent> events = new List<AnimationEvent>();
-        public List<GameObject> shows = new List<GameObject>();
+        // What the clip switches on or off as it starts, and on as it ends.
+        public List<GameObject> shows = new List<GameObject>(), hides = new List<GameObject>(), showsAtEnd = new List<GameObject>();
     }
 
     /// <summary>Plays one clip at a time; an event calls its method on the components of this object.</summary>
@@ -221,6 +222,7 @@ namespace UnityEngine
             playing = c;
             t = 0;
             c.shows.ForEach(o => o.SetActive(true));
+            c.hides.ForEach(o => o.SetActive(false));
             return true;
         }
 
@@ -232,7 +234,7 @@ namespace UnityEngine
             var c = playing;
             var before = t;
             t += dt;
-            if (t >= c.length) playing = null;
+            if (t >= c.length) { playing = null; c.showsAtEnd.ForEach(o => o.SetActive(true)); }
             foreach (var e in c.events.Where(e => e.time > before && (e.time <= t || playing == null)))
                 foreach (var b in gameObject.components.OfType<MonoBehaviour>().ToList())
                 {
