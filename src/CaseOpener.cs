@@ -125,8 +125,8 @@ public class CaseOpener : MonoBehaviour
             roulettePreviews[i] = Instantiate(weaponRoulettePrefab, scrollingRoulette.transform, false).GetComponent<WPreview>();
 
             int rarity = CR_loadWeapon();
-            // One reroll only, excluding the empty rarity.
-            if (sortedWeaponsByRarity[rarity].Count == 0)
+            // Rerolls, each time excluding the empty rarity just drawn, until a rarity has weapons.
+            while (sortedWeaponsByRarity[rarity].Count == 0)
             {
                 rarity = CR_loadWeapon(rarity);
             }

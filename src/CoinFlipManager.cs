@@ -481,7 +481,7 @@ public class CoinFlipManager : MonoBehaviour
         // again after the wait because other bots may have filled it meanwhile.
         if(UnityEngine.Random.Range(0, 2) == 0 || betsPreview.Count >= 6)
             yield break;
-        int betTime = UnityEngine.Random.Range(0, timeForBotsConst);
+        int betTime = UnityEngine.Random.Range(1, timeForBotsConst);
         yield return new WaitWhile(() => betTime <= timeForBots);
         if (betsPreview.Count >= 6)
             yield break;
@@ -543,7 +543,11 @@ public class CoinFlipManager : MonoBehaviour
         var weaponsCount = UnityEngine.Random.Range(1, MaxWeaponsCount);
         var weapons = new List<Weapon_CaseInfo>();
         for (int i = 0; i < weaponsCount; i++)
-            weapons.Add(TakeRandomWeapon());
+        {
+            var weapon = TakeRandomWeapon();
+            if (weapon != null)
+                weapons.Add(weapon);
+        }
         // The loop condition stays true, so this repeats, swapping a random item for a new one,
         // until the total reaches MinWeaponsCost.
         for (int j = 1, i = 0; i < j; j++, i++)
@@ -551,7 +555,8 @@ public class CoinFlipManager : MonoBehaviour
             var cost = gm.costOfWeapons(weapons.ToArray());
             if (cost < MinWeaponsCost)
             {
-                weapons.RemoveAt(UnityEngine.Random.Range(0, weapons.Count));
+                if (weapons.Count > 0)
+                    weapons.RemoveAt(UnityEngine.Random.Range(0, weapons.Count));
                 var weapon = TakeRandomWeapon();
                 if(weapon != null)
                     weapons.Add(weapon);

@@ -732,7 +732,7 @@ public class GameManager : MonoBehaviour
         {
             case WeaponRarity.Blue: color = "#4b69ff"; break;
             case WeaponRarity.Purple: color = "#8847ff"; break;
-            case WeaponRarity.Pink: color = "#d32cff"; break;
+            case WeaponRarity.Pink: color = "#d32ce6"; break;
             case WeaponRarity.Red: color = "#eb4b4b"; break;
             case WeaponRarity.Yellow: color = "#cfb017"; break;
         }

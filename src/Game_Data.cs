@@ -37,7 +37,10 @@ public class Game_Data
         }
 
         if (saveFile.error != null)
+        {
             gm.OpenAlertWindow("SAVE FILE ERROR", saveFile.error);
+            return;
+        }
 
         var loadedFile = saveFile.text;
 
@@ -98,7 +101,7 @@ public class Game_Data
 
             data.timeToDailyReward = saveData.timeToDailyReward;
         }
-        catch (UnityException e)
+        catch (System.Exception e)
         {
             if (!gm.alertWindow.window.activeSelf)
                 gm.OpenAlertWindow("LOAD SAVE FILE DATA ERROR", e.Message);

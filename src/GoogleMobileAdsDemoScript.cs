@@ -101,12 +101,14 @@ public class GoogleMobileAdsDemoScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call creates a new InterstitialAd and subscribes handlers again; the field then points
-    /// at the new instance.
+    /// Each call destroys the previous InterstitialAd, creates a new one and subscribes handlers
+    /// again; the field then points at the new instance.
     /// </summary>
     private void RequestInterstitial()
     {
         string adUnitId = "ca-app-pub-0000000000000000/1111111111";
+
+        this.interstitial?.Destroy();
 
         // Initialize an InterstitialAd.
         this.interstitial = new InterstitialAd(adUnitId);

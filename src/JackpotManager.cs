@@ -97,6 +97,7 @@ public class JackpotManager : MonoBehaviour
         // The first round waits a random 5 to timeToBet-1 seconds, since Random.Range with ints
         // excludes the upper bound.
         delay = Random.Range(5, timeToBet);
+        gameStarted = true;
         StartCoroutine(JackpotTimer(delay:delay));
         
         gm.menu.bombParticleSystem.SetActive(false);
@@ -178,11 +179,10 @@ public class JackpotManager : MonoBehaviour
         JackpotTokens token = new JackpotTokens();
         token.playerName = Game_Data.data.playerName;
         // Token ranges follow each other without gaps, each bet starting one past the previous
-        // end. Example: first bet worth $2.50 gets tokens 0 to 20, the next starts at 21.
+        // end. Example: first bet worth $2.50 gets tokens 0 to 25, the next starts at 26.
         token.startToken = playersTokens.Count > 0 ? playersTokens[playersTokens.Count - 1].endToken + 1 : 0;
-        // Value is truncated to whole dollars before scaling, so a bet under $1 gets a range of
-        // zero width (one token).
-        token.endToken = token.startToken + (int)weaponsCost * 10;
+        // Ten tokens a dollar, truncated after scaling, so a bet under $0.10 gets one token.
+        token.endToken = token.startToken + (int)(weaponsCost * 10);
         playersTokens.Add(token);
         
         betsPreviews[betPreviewID].betText.text =
@@ -274,7 +274,7 @@ public class JackpotManager : MonoBehaviour
             JackpotTokens token = new JackpotTokens();
             token.playerName = data.botName;
             token.startToken = playersTokens.Count > 0 ? playersTokens[playersTokens.Count - 1].endToken + 1 : 0;
-            token.endToken = token.startToken + (int)weaponsCost * 10;
+            token.endToken = token.startToken + (int)(weaponsCost * 10);
             playersTokens.Add(token);
             
             betsPreviews[betPreviewID].betText.text =
@@ -380,7 +380,7 @@ public class JackpotManager : MonoBehaviour
         {
             yield return new WaitForSeconds(1f);
             
-            // The round counts as started only after the first second passes.
+            // The window already marks the round started, so a reopen starts no second timer.
             if (!gameStarted) gameStarted = true;
             JackpotTime--;
         }
@@ -568,9 +568,12 @@ public class JackpotManager : MonoBehaviour
     {
         var hit = Physics2D.Raycast(centerLine.transform.localPosition, Vector2.up);
 
-        // If the centre line rests between previews, no winner is paid and no new round starts.
+        // If the centre line rests between previews, no winner is paid and a new round starts.
         if (hit.collider == null)
+        {
+            StartCoroutine(clearJackpotRoulette());
             return;
+        }
 
         if (gm.TakeWeaponPreviewData(hit.collider.gameObject).playerBetID ==
             PlayerIDBetByNickname(Game_Data.data.playerName))
@@ -610,9 +613,9 @@ public class JackpotManager : MonoBehaviour
     // Jackpot Roulette Calc
     private int JackpotRouletteCalc()
     {
-        // The upper bound is exclusive, so the last bet's final token is never drawn. Ranges are
+        // The upper bound is exclusive, so it is one past the last bet's final token. Ranges are
         // inclusive and contiguous, so a token always matches one range.
-        var token = Random.Range(0, playersTokens[playersTokens.Count - 1].endToken);
+        var token = Random.Range(0, playersTokens[playersTokens.Count - 1].endToken + 1);
 
         for (int i = 0; i < playersTokens.Count; i++)
             if (token >= playersTokens[i].startToken && token <= playersTokens[i].endToken)

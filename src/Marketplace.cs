@@ -141,6 +141,7 @@ public class Marketplace : MonoBehaviour
         // Does nothing when the wallet is unchanged, so prices are toggled only on a real switch.
         if (moneyBuy == itsMoney) return;
         moneyBuy = itsMoney;
-        costUpdate();
+        // While loading there are no previews yet; the loader applies the wallet when it ends.
+        if (previews != null) costUpdate();
     }
 }

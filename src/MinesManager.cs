@@ -410,14 +410,13 @@ public class MinesManager : MonoBehaviour
 
 	public void WriteBetAmount(string text)
 	{
-		// An empty field falls back to minBet.
-		if (string.IsNullOrEmpty(text))
+		// An empty or unreadable field (a lone minus, too many digits) falls back to minBet.
+		if (string.IsNullOrEmpty(text) || !int.TryParse(text, out int result))
 		{
 			betInput.text = minBet.ToString();
 			betAmount = minBet;
 			return;
 		}
-		int result = int.Parse(text);
 		// Balance is checked first, so a bet above both balance and maxBet shows the balance
 		// message.
 		if (result > Balance)

@@ -362,14 +362,13 @@ public class RouletteManager : MonoBehaviour
     }
     public void WriteBetAmount(string text)
     {
-        // Empty input becomes 0 instead of being parsed.
-        if(string.IsNullOrEmpty(text))
+        // Empty, unreadable (a lone minus, too many digits) or negative input becomes 0.
+        if(string.IsNullOrEmpty(text) || !int.TryParse(text, out int currentValue) || currentValue < 0)
         {
             betInput.text = "0";
             betAmount = 0;
             return;
         }
-        int currentValue = int.Parse(text);
         if (currentValue > Balance)
         {
             gm.OpenAlertWindow("INCORRECT BET", "Your bet exceeds the number of coins that you have.", false);

@@ -16,7 +16,7 @@ public class WebURLScript : MonoBehaviour
     }
     public void btnTwo()
     {
-        Application.OpenURL("www.bing.com");
+        Application.OpenURL("https://www.bing.com");
     }
 
     // Update is called once per frame

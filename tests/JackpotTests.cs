@@ -18,6 +18,8 @@ public class JackpotTests : GamesTest
     {
         LaunchWithCheapWeapons(2);
         OpenGame("Jackpot");
+        Run($"tap {Window}/Back", "tap Canvas/GamesMenu/Jackpot", "wait 2");
+        Assert.Equal("22 SEC", TextOf(Window + "/Time")); // one countdown, though reopened in its first second
         Run($"tap {Window}/Bet");
         TapItems("Canvas/JackpotInventory/Content", Range(0, 11));
         Assert.Equal("THE MAXIMUM NUMBER OF ITEMS PER BID REACHED!", Alert());
@@ -28,7 +30,7 @@ public class JackpotTests : GamesTest
         Assert.Contains("ALICE</color> CONTRIBUTED 10 ITEMS WORTH <color=#1abc9cff>$3.25</color>", Show(Window + "/Bets"));
         Assert.StartsWith("refused", Run($"tap {Window}/Back"));
 
-        Run("wait 24");
+        Run("wait 22");
         Assert.Equal("ROLLING...", TextOf(Window + "/Time"));
         Assert.Contains("QUASAR</color> CONTRIBUTED 3 ITEMS WORTH <color=#1abc9cff>$2.23</color>", Show(Window + "/Bets"));
         Run("wait 3.5");
@@ -53,7 +55,7 @@ public class JackpotTests : GamesTest
 
         Run("wait 30.5");
         Assert.Equal("ROLLING...", TextOf(Window + "/Time"));
-        // $3.25 gets tokens 0..30 and Marble's $47.19 tokens 31..501: chances 6.44% and 93.56%.
+        // $3.25 gets tokens 0..32 and Marble's $47.19 tokens 33..504: chances 6.44% and 93.56%.
         Assert.Contains("ALICE</color> CONTRIBUTED 10 ITEMS", Show(Window + "/Bets/0"));
         Assert.Equal("CHANCE: 6.44%", TextOf(Window + "/Bets/0/Chance"));
         Assert.Equal("CHANCE: 93.56%", TextOf(Window + "/Bets/1/Chance"));
@@ -65,5 +67,18 @@ public class JackpotTests : GamesTest
         Assert.Equal("LAST WINNER: MARBLE - BET $47.19 (93.56%)\\nPROFIT - $3.25", TextOf(Window + "/Stats"));
         Assert.Equal(2, Weapons);
         Assert.Equal(0, XP);
+    }
+
+    [Fact]
+    public void ALastStakeOfOneTokenCanStillBeDrawn()
+    {
+        LaunchWithCheapWeapons(2);
+        OpenGame("Jackpot");
+        Run("wait 23.1", $"tap {Window}/Bet", "tap Canvas/JackpotInventory/Content/0",
+            "tap Canvas/JackpotInventory/Place", "wait 1.2");
+        Assert.Equal("ROLLING...", TextOf(Window + "/Time"));
+        // Quasar's $2.23 holds tokens 0..22 and the last stake, $0.03, token 23 alone.
+        Assert.Contains("ALICE</color> CONTRIBUTED 1 ITEMS WORTH <color=#1abc9cff>$0.03", Show(Window + "/Bets/1"));
+        Assert.InRange(Count(Window + "/Roulette", "<Fox>"), 1, 10);
     }
 }

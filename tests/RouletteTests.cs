@@ -26,6 +26,8 @@ public class RouletteTests : GamesTest
 
         Run($"tap {Controls}/BetRed");
         Assert.Equal("YOUR BET EQUALS TO ZERO.", Alert());
+        Run($"type {Controls}/Bet -50", $"tap {Controls}/BetRed");
+        Assert.Equal("YOUR BET EQUALS TO ZERO.", Alert());
         Run($"type {Controls}/Bet 1000");
         Assert.Equal("YOUR BET EXCEEDS THE NUMBER OF COINS THAT YOU HAVE.", Alert());
         Assert.Contains("[input: 0]", Show(Controls + "/Bet"));

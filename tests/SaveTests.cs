@@ -101,6 +101,12 @@ public class SaveTests : PlayTest
         Run("quit");
         string Kept(Data d) { d.lastSession = null; d.timeToDailyReward = 0; return JsonUtility.ToJson(d); }
         Assert.Equal(Kept(first), Kept(ReadSave()));
+
+        File.WriteAllText(SavePath, "7B2Z"); // a broken save: the game says so and starts afresh
+        Relaunch();
+        Assert.Equal("LOAD SAVE FILE DATA ERROR", TextOf("Canvas/AlertWindow/Head"));
+        Run("tap Canvas/AlertWindow/Back");
+        Assert.Contains("Nickname [input: ]", Show("Canvas/ProfileWindow"));
     }
 
     [Fact]
