@@ -97,7 +97,6 @@ public class JackpotManager : MonoBehaviour
         // The first round waits a random 5 to timeToBet-1 seconds, since Random.Range with ints
         // excludes the upper bound.
         delay = Random.Range(5, timeToBet);
-        gameStarted = true;
         StartCoroutine(JackpotTimer(delay:delay));
         
         gm.menu.bombParticleSystem.SetActive(false);
@@ -376,12 +375,12 @@ public class JackpotManager : MonoBehaviour
         // A given delay replaces the full timeToBet on the countdown.
         if (delay != -1) JackpotTime = delay;
 
+        // The round counts as started at once, so reopening the window starts no second timer.
+        if (!gameStarted) gameStarted = true;
         while (time > 0)
         {
             yield return new WaitForSeconds(1f);
             
-            // The window already marks the round started, so a reopen starts no second timer.
-            if (!gameStarted) gameStarted = true;
             JackpotTime--;
         }
 
