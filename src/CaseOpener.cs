@@ -124,11 +124,11 @@ public class CaseOpener : MonoBehaviour
         {
             roulettePreviews[i] = Instantiate(weaponRoulettePrefab, scrollingRoulette.transform, false).GetComponent<WPreview>();
 
-            int rarity = CR_loadWeapon();
+            int rarity = RollRarity();
             // Rerolls, each time excluding the empty rarity just drawn, until a rarity has weapons.
             while (sortedWeaponsByRarity[rarity].Count == 0)
             {
-                rarity = CR_loadWeapon(rarity);
+                rarity = RollRarity(rarity);
             }
 
             int weaponIndex = Random.Range(0, sortedWeaponsByRarity[rarity].Count);
@@ -194,7 +194,7 @@ public class CaseOpener : MonoBehaviour
         Game_Data.data.XP += gm.rank.XPForOpen;
     }
 
-    private int CR_loadWeapon(int rarity = -1)
+    private int RollRarity(int rarity = -1)
     {
         // Clone so zeroing an excluded rarity leaves the shared table intact.
         float[] temp = (float[])weaponDropChances.Clone();

@@ -575,21 +575,21 @@ public class CoinFlipManager : MonoBehaviour
         // minCost..maxCost, then breaks out.
         for (int i = 1, j = 0; j < i; i++, j++)
         {
-            double pokushCost = 0;
-            // This is computed while pokushCost is still 0, so it depends on maxCost alone:
+            double botWeaponsCost = 0;
+            // This is computed while botWeaponsCost is still 0, so it depends on maxCost alone:
             // sqrt(16) gives rarity 4, and anything at 25 or above is clamped to 5.
-            var rarity = (int)Mathf.Clamp((Mathf.Sqrt((float)maxCost) - Mathf.Sqrt((float)pokushCost)), 0, 5);
+            var rarity = (int)Mathf.Clamp((Mathf.Sqrt((float)maxCost) - Mathf.Sqrt((float)botWeaponsCost)), 0, 5);
             if (weapons.Count > 0)
-                pokushCost = gm.costOfWeapons(weapons.ToArray());
-            if (pokushCost < minCost && weapons.Count < MaxWeaponsCount)
+                botWeaponsCost = gm.costOfWeapons(weapons.ToArray());
+            if (botWeaponsCost < minCost && weapons.Count < MaxWeaponsCount)
             {
                 var weapon = TakeRandomWeapon();
                 if (weapon != null)
                     weapons.Add(weapon);
             }
-            else if(pokushCost > maxCost)
+            else if(botWeaponsCost > maxCost)
                 weapons.RemoveAt(UnityEngine.Random.Range(0, weapons.Count));
-            else if(pokushCost < minCost && weapons.Count >= MaxWeaponsCount)
+            else if(botWeaponsCost < minCost && weapons.Count >= MaxWeaponsCount)
             {
                 weapons.RemoveAt(UnityEngine.Random.Range(0, weapons.Count));
                 var weapon = TakeRandomWeapon(rarity);
@@ -609,7 +609,7 @@ public class CoinFlipManager : MonoBehaviour
     {
         var weapon = new Weapon_CaseInfo();
         weapon.caseID = UnityEngine.Random.Range(0, gm.cases.Count);
-        var weaponsID = 0;
+        var rarityID = 0;
         if (rarity == -1)
         {
             var percentage = UnityEngine.Random.Range(0f, 100f);
@@ -617,14 +617,14 @@ public class CoinFlipManager : MonoBehaviour
             {
                 if (percentage <= botWeaponBetChances[j])
                 {
-                    weaponsID = j;
+                    rarityID = j;
                     break;
                 }
             }
         }
         else
-            weaponsID = rarity;
-        var weaponsIDs = gm.TakeWeaponsByRarity(gm.cases[weapon.caseID].weapons, weaponsID);
+            rarityID = rarity;
+        var weaponsIDs = gm.TakeWeaponsByRarity(gm.cases[weapon.caseID].weapons, rarityID);
         if (weaponsIDs.Length > 0)
             weapon.weaponID = weaponsIDs[UnityEngine.Random.Range(0, weaponsIDs.Length)];
         else

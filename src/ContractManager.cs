@@ -267,10 +267,10 @@ public class ContractManager : MonoBehaviour
         // After RemoveAt, every later preview has moved down one place, so its contractSpawnID is
         // decremented to match. Removing position 3 of 8 turns former 4..7 into 3..6.
         weaponPreviews.RemoveAt(weaponPrev.contractSpawnID);
-        foreach (UnityEngine.GameObject previews in weaponPreviews)
+        foreach (GameObject preview in weaponPreviews)
         {
-            if (gm.TakeWeaponPreviewDataC(previews).contractSpawnID > weaponPrev.contractSpawnID)
-                gm.TakeWeaponPreviewDataC(previews).contractSpawnID -= 1;
+            if (gm.TakeWeaponPreviewDataC(preview).contractSpawnID > weaponPrev.contractSpawnID)
+                gm.TakeWeaponPreviewDataC(preview).contractSpawnID -= 1;
         }
 
         switchContractInvPage();
@@ -482,7 +482,7 @@ public class ContractManager : MonoBehaviour
     private void CalculateContract()
     {
         var caseIDsList = new List<int>(new int[weaponsPreviewsGrid.Length]);
-        var wearRarity = WeaponRarity.Blue;
+        var tradedRarity = WeaponRarity.Blue;
 
         //Заполняем IDs кейсов с оружий слотов ContractGrid
         for (var i = 0; i < weaponsPreviewsGrid.Length; i++)
@@ -491,12 +491,12 @@ public class ContractManager : MonoBehaviour
 
             caseIDsList[i] = weaponPrev.weaponInfo.caseInfo.caseID;
             // One rarity step above the one chosen in Inventory.
-            wearRarity = currentRarity + 1;
+            tradedRarity = currentRarity + 1;
         }
 
         var randomCaseID = caseIDsList[UnityEngine.Random.Range(0, caseIDsList.Count)];
         var weaponsList = gm.SortingByRarityList(gm.cases[randomCaseID].weapons);
-        var randomWeaponID = weaponsList[(int)wearRarity][UnityEngine.Random.Range(0, weaponsList[(int)wearRarity].Count)];
+        var randomWeaponID = weaponsList[(int)tradedRarity][UnityEngine.Random.Range(0, weaponsList[(int)tradedRarity].Count)];
 
         tradedWeapon = gm.cases[randomCaseID].weapons[randomWeaponID];
 

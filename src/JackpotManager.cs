@@ -320,23 +320,23 @@ public class JackpotManager : MonoBehaviour
         // A bot picks 1 to 9 weapons; picks whose case has none of the rolled rarity are dropped,
         // so the array can be shorter.
         int weaponsToPlace = Random.Range(1, 10);
-        List<Weapon_CaseInfo> obj = new List<Weapon_CaseInfo> ();
+        List<Weapon_CaseInfo> weapons = new List<Weapon_CaseInfo> ();
 
         for (int i = 0; i < weaponsToPlace; i++)
         {
-            var a = TakeRandomWeapon();
-            if (a is not null) obj.Add(a);
+            var weapon = TakeRandomWeapon();
+            if (weapon is not null) weapons.Add(weapon);
         }
 
-        return obj.ToArray();
+        return weapons.ToArray();
     }
     
     private Weapon_CaseInfo TakeRandomWeapon(int rarity = -1)
     {
-        Weapon_CaseInfo weap = new Weapon_CaseInfo();
+        Weapon_CaseInfo weapon = new Weapon_CaseInfo();
         // The case is picked first and rarity second; a rarity missing from that case returns null
         // instead of rerolling.
-        weap.caseID = Random.Range(0, gm.cases.Count);
+        weapon.caseID = Random.Range(0, gm.cases.Count);
 
         int rarityID = 0;
         
@@ -354,11 +354,11 @@ public class JackpotManager : MonoBehaviour
         }
         else rarityID = rarity;
 
-        var r = gm.TakeWeaponsByRarity(gm.cases[weap.caseID].weapons, rarityID);
-        if (r.Length > 0) weap.weaponID = r[Random.Range(0, r.Length)];
+        var weaponIDs = gm.TakeWeaponsByRarity(gm.cases[weapon.caseID].weapons, rarityID);
+        if (weaponIDs.Length > 0) weapon.weaponID = weaponIDs[Random.Range(0, weaponIDs.Length)];
         else return null;
 
-        return weap;
+        return weapon;
     }
     
     // Jackpot roulette Main
@@ -412,24 +412,24 @@ public class JackpotManager : MonoBehaviour
     {
         // Pool of bot indexes; each pick is removed so no bot joins twice. betsPerGame must not
         // exceed the bot count or the pick hits an empty list.
-        var tt = new List<int>(new int[gm.bots.Count]);
+        var botIndexes = new List<int>(new int[gm.bots.Count]);
         
-        for (int i = 0; i < tt.Count; i++) tt[i] = i;
+        for (int i = 0; i < botIndexes.Count; i++) botIndexes[i] = i;
         
         for (int i = 0; i < betsPerGame; i++)
         {
-            var r = tt[Random.Range(0, tt.Count)];
+            var botIndex = botIndexes[Random.Range(0, botIndexes.Count)];
 
             if (reloading && 
                 playersBets.Count > 0 &&
-                gm.bots[r].botName == playersBets[0].profileName)
+                gm.bots[botIndex].botName == playersBets[0].profileName)
             {
-                tt.Remove(r);
+                botIndexes.Remove(botIndex);
                 continue;
             }
             
-            StartCoroutine(Bot(gm.bots[r]));
-            tt.Remove(r);
+            StartCoroutine(Bot(gm.bots[botIndex]));
+            botIndexes.Remove(botIndex);
         }
     }
 
@@ -496,11 +496,11 @@ public class JackpotManager : MonoBehaviour
 
         // Draws one of caseRouletteWeaponsCount weighted picks, matching the odds of the animated
         // roulette.
-        var t = table[Random.Range(0, table.Count)];
+        var winnerID = table[Random.Range(0, table.Count)];
 
-        var profit = totalCostOfWeapons - playersBets[t].costOfWeapons;
+        var profit = totalCostOfWeapons - playersBets[winnerID].costOfWeapons;
         
-        var betWinner = playersBets[t];
+        var betWinner = playersBets[winnerID];
         statsText.text = $"LAST WINNER: {betWinner.profileName.ToUpper()} - BET {betWinner.costOfWeapons:C2} ({betWinner.chance:0.00}%)\nPROFIT - {profit:C2}";
 
         // The offline path sets betsPreviews to null and starts no new round; nothing here
@@ -603,9 +603,9 @@ public class JackpotManager : MonoBehaviour
                 Instantiate(gm.caseOpener.weaponRoulettePrefab, scrollingRoulette.transform, false)
                     .GetComponent<WPreview>();
 
-            var ID = JackpotRouletteCalc();
-            roulettePreviews[i].playerBetID = ID;
-            roulettePreviews[i].image.sprite = playersBets[ID].profileImg;
+            var betID = JackpotRouletteCalc();
+            roulettePreviews[i].playerBetID = betID;
+            roulettePreviews[i].image.sprite = playersBets[betID].profileImg;
         }
     }
 

@@ -65,7 +65,7 @@ public class RouletteManager : MonoBehaviour
     float rouletteVelocityDelta;
     Vector2 defaultRoulettePos;
     GridLayoutGroup rouletteGrid;
-    ContentSizeFitter rouletteSizeFilter;
+    ContentSizeFitter rouletteSizeFitter;
 
     WPreview[] depositPreviews;
     [HideInInspector] public List<WPreview> weaponsToDeposit = new List<WPreview>();
@@ -98,7 +98,7 @@ public class RouletteManager : MonoBehaviour
     {
         gm = Game_Data.gm;
         rouletteGrid = rouletteContent.GetComponent<GridLayoutGroup>();
-        rouletteSizeFilter = rouletteContent.GetComponent<ContentSizeFitter>();
+        rouletteSizeFitter = rouletteContent.GetComponent<ContentSizeFitter>();
         defaultRoulettePos = rouletteContent.transform.localPosition;
     }
     #region Roulette
@@ -292,17 +292,17 @@ public class RouletteManager : MonoBehaviour
     {
         // The raycast picks the plate under the centre line, so plates need 2D colliders.
         RaycastHit2D ray = Physics2D.Raycast(centerLine.transform.localPosition, Vector2.up);
-        int numberCol = 0;
+        int payout = 0;
         // When nothing is hit, no payout is made and the history is unchanged.
         if (ray.collider != null)
         {
             RoulettePlate plate = ray.collider.GetComponent<RoulettePlate>();
             // The payout includes the stake, which was already deducted in PlaceBetBttn. Example:
             // 100 on red returns 200; 100 on green returns 1400.
-            numberCol = bets[plate.betType] * (plate.betType == 0 ? 14 : 2);
-            Balance += numberCol;
+            payout = bets[plate.betType] * (plate.betType == 0 ? 14 : 2);
+            Balance += payout;
             // XP is given only when the landed colour had a stake.
-            if (numberCol != 0) Game_Data.data.XP += gm.rank.XPForRoulette;
+            if (payout != 0) Game_Data.data.XP += gm.rank.XPForRoulette;
 
             //Last bets list
             AddInBetsList(plate);
@@ -343,7 +343,7 @@ public class RouletteManager : MonoBehaviour
 
         // Layout is off while passed plates are removed and the strip is shifted, so the grid
         // repacks only once.
-        rouletteSizeFilter.enabled = false;
+        rouletteSizeFitter.enabled = false;
         rouletteGrid.enabled = false;
         // Counts the plates fully passed, keeping delta cells on the left. Example: moved 2000 px
         // with 100 px cells and delta 5 gives ceil(20 − 5) = 15 removed.
@@ -356,7 +356,7 @@ public class RouletteManager : MonoBehaviour
         rouletteContent.transform.localPosition = new Vector2(rouletteContent.transform.localPosition.x + (rouletteGrid.cellSize.x * moves), rouletteContent.transform.localPosition.y);
 
         rouletteGrid.enabled = true;
-        rouletteSizeFilter.enabled = true;
+        rouletteSizeFitter.enabled = true;
         gm.LoadProfileInfo(false);
 
     }

@@ -42,11 +42,11 @@ public class WPreviewContract : MonoBehaviour
 
         RectTransform RT = GetComponent<RectTransform>();
 
-        // newHeight is the horizontal span and newWidth the vertical one needed to hold the item.
+        // newWidth and newHeight are the spans needed to hold the item.
         // Example: x 50, width 100 gives 200, which fits if the panel is at least 200 wide.
-        float newHeight = Mathf.Abs(RT.anchoredPosition.x) * 2 + RT.sizeDelta.x;
-        float newWidth = Mathf.Abs(RT.anchoredPosition.y) * 2 + RT.sizeDelta.y;
-        if (newHeight <= Game_Data.gm.contractManager.weaponsPreviewsPan.GetComponent<RectTransform>().sizeDelta.x && newWidth <= Game_Data.gm.contractManager.weaponsPreviewsPan.GetComponent<RectTransform>().sizeDelta.y)
+        float newWidth = Mathf.Abs(RT.anchoredPosition.x) * 2 + RT.sizeDelta.x;
+        float newHeight = Mathf.Abs(RT.anchoredPosition.y) * 2 + RT.sizeDelta.y;
+        if (newWidth <= Game_Data.gm.contractManager.weaponsPreviewsPan.GetComponent<RectTransform>().sizeDelta.x && newHeight <= Game_Data.gm.contractManager.weaponsPreviewsPan.GetComponent<RectTransform>().sizeDelta.y)
         {
             Game_Data.gm.contractManager.AddWeaponToContract(this);
         }
