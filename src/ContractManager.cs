@@ -363,8 +363,8 @@ public class ContractManager : MonoBehaviour
         contractAcceptState = -1;
         makeOutText.text = null;
 
-        defaultMessageTime = 1f;
-        weaponMessagesTime = 0.5f;
+        defaultMessageTime = defaultMessageTimeConst;
+        weaponMessagesTime = weaponMessagesTimeConst;
 
         acceptBttn.gameObject.SetActive(true);
         skipBttn.gameObject.SetActive(false);

@@ -677,8 +677,8 @@ public class GameManager : MonoBehaviour
             });
         }
 
-        // Rarity values 3 and above, Red and Yellow in getColor's order, play the rare drop sound.
-        if ((int)weapon.rarity < 3)
+        // Red and Yellow play the rare drop sound.
+        if (weapon.rarity < WeaponRarity.Red)
         {
             audioSource.PlayOneShot(aud.defaultWeaponDrop);
         }

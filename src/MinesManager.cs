@@ -259,7 +259,7 @@ public class MinesManager : MonoBehaviour
 		// XP is floor(sqrt(bet * multiplier * tilesOpened) / pi). For example, bet 100, multiplier
 		// 4 and 4 tiles gives sqrt(1600) = 40, and 40 / 3.14 = 12.7, so 12 XP. Cashing out with no
 		// tiles opened gives 0.
-		return Mathf.FloorToInt(Mathf.Sqrt(betAmount * currentMultiplier * (currentMove - 1)) / 3.1415927f);
+		return Mathf.FloorToInt(Mathf.Sqrt(betAmount * currentMultiplier * (currentMove - 1)) / Mathf.PI);
 	}
 
 	public void OpenCell(int defIndex)
