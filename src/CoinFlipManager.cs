@@ -678,7 +678,7 @@ public class CoinFlipManager : MonoBehaviour
         {
             if (time <= 0)
                 break;
-            time -= 1F * Time.deltaTime;
+            time -= Time.deltaTime;
             var showTime = (int)time;
             timeText.text = showTime.ToString();
             // The ring shows the remaining fraction, for example 3 of 5 seconds gives a fill of

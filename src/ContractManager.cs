@@ -439,7 +439,6 @@ public class ContractManager : MonoBehaviour
                 text = "> " + tradedWeapon.name.ToUpper() + " <";
                 break;
             case '#' when text == "#LOGIN":
-                text = null;
                 text = "> " + "Logined User: " + Game_Data.data.playerName + "...";
                 break;
             case '#':

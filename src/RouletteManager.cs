@@ -222,7 +222,7 @@ public class RouletteManager : MonoBehaviour
         // Resetting to 0 makes the next call add a full cycle.
         for (int i = lastAddedNumberIndex; i < numbersOrder.Length; i++)
         {
-            AddPlate(i, numbersOrder[i] == redNumbers[i] ? betsTypes.Red : numbersOrder[i] == blackNumbers[i] ? betsTypes.Black : numbersOrder[i] == 0 ? betsTypes.Green : betsTypes.Green);
+            AddPlate(i, numbersOrder[i] == redNumbers[i] ? betsTypes.Red : numbersOrder[i] == blackNumbers[i] ? betsTypes.Black : betsTypes.Green);
         }
         lastAddedNumberIndex = 0;
     }
@@ -234,7 +234,7 @@ public class RouletteManager : MonoBehaviour
         if (count < 1) return;
         for (int i = 0; i < count; i++)
         {
-            AddPlate(i, numbersOrder[i] == redNumbers[i] ? betsTypes.Red : numbersOrder[i] == blackNumbers[i] ? betsTypes.Black : numbersOrder[i] == 0 ? betsTypes.Green : betsTypes.Green);
+            AddPlate(i, numbersOrder[i] == redNumbers[i] ? betsTypes.Red : numbersOrder[i] == blackNumbers[i] ? betsTypes.Black : betsTypes.Green);
         }
         lastAddedNumberIndex = count;
     }

@@ -47,7 +47,7 @@ public class WPreview : MonoBehaviour
         var weapon = Game_Data.gm.cases[weaponInfo.caseInfo.caseID].weapons[weaponInfo.caseInfo.weaponID];
         // Cost is divided by 100 and scaled by the sell percentage. Example: 1250 at 0.8 gives
         // 10.00, with the current culture's currency symbol.
-        var costStr = string.Format("{0:C2}", (weapon.cost / (double)100) * Game_Data.gm.CostPercentageToSell);
+        var costStr = string.Format("{0:C2}", (weapon.cost / 100) * Game_Data.gm.CostPercentageToSell);
         var alertText = string.Format("Are you sure you want to sell <color={2}>{0}</color> for <color={3}>{1}</color>?", weapon.name, costStr, Game_Data.gm.getColorHEX(weapon.rarity), "#2ecc71");
         // This only opens the confirmation alert.
         Game_Data.gm.OpenAlertWindow("SELLING", alertText, true);
